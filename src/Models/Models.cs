@@ -1,4 +1,3 @@
-using Codeplex.PicHex;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -379,11 +378,11 @@ namespace VeldaLix.Models
                         }
                         tmpdat.SetData(bverstring);
 
-                        // Objects whose id is not an emDevKind are not stored; only the running
-                        // offset is advanced past their size.
+                        // Objects whose id is not an emDevKind are not stored; their payload is
+                        // read past so that the next object header is read from its place.
                         if(!Enum.IsDefined(typeof(FWData.emDevKind), (int)tmpdat.Header.object_id))
                         {
-                            tmpoffset += tmpdat.Header.obj_size;
+                            tmpoffset += tmpFs.Read(new byte[tmpdat.Header.obj_size], 0, (int)tmpdat.Header.obj_size);
                             continue;
                         }
                         // Rejects a payload that claims more bytes than remain in the file before
