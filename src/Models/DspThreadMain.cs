@@ -1,5 +1,4 @@
 using VeldaLix.Properties;
-using Microsoft.WindowsAPICodePack.Shell;
 using System;
 using System.Collections.Generic;
 using System.Data.Common;

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Windows;
 using System.Globalization;
-using VeldaLix.Models.Template;
 using VeldaLix.ViewModels;
 using VeldaLix.Properties;
 

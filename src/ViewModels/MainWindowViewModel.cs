@@ -21,7 +21,6 @@ using System.Windows.Navigation;
 using System.Diagnostics;
 using System.Windows.Threading;
 using System.IO.Compression;
-using MahApps.Metro.Controls.Dialogs;
 using System.Runtime.CompilerServices;
 using System.Threading;
 using PicHex;
