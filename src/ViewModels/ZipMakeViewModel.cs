@@ -2686,7 +2686,7 @@ namespace VeldaLix.ViewModels
                             if (!string.IsNullOrEmpty(frmDR3120dsp))
                             {
                                 addList.Add(frmDR3120dsp);
-                                optionStr += GetMpTpOptionStr(frmDR3120mcu);
+                                optionStr += GetMpTpOptionStr(frmDR3120dsp);
                             }
                             if (!string.IsNullOrEmpty(frmDR3120fpga))
                             {
