@@ -69,7 +69,7 @@ namespace VeldaLix.Tests
         }
 
         [Fact]
-        public void SyncSendIsTrueOnAnAckAndFalseOnANak()
+        public async Task SyncSendIsTrueOnAnAckAndFalseOnANak()
         {
             Task<List<byte[]>> device = Device(req => Encoding.ASCII.GetString(req, 0, 5) == "gvern" ? "gvern ACK \r" : "wlfws NAK 03 \r");
             Assert.True(port.Open("127.0.0.1", Port, Settings.Default.SockTimeOut));
@@ -79,11 +79,11 @@ namespace VeldaLix.Tests
             Assert.False(port.SyncSend(Encoding.ASCII.GetBytes("wlfws S 0000 00 NC \r")));
 
             port.Close();
-            Assert.Equal(Encoding.ASCII.GetString(CMD.CMD_GETMODE), Encoding.ASCII.GetString(device.Result[0]));
+            Assert.Equal(Encoding.ASCII.GetString(CMD.CMD_GETMODE), Encoding.ASCII.GetString((await device)[0]));
         }
 
         [Fact]
-        public void SyncSendNoRetryThrowsOnATimeoutAndRestoresTheTimeouts()
+        public async Task SyncSendNoRetryThrowsOnATimeoutAndRestoresTheTimeouts()
         {
             Task<List<byte[]>> device = Device(req => null);
             Assert.True(port.Open("127.0.0.1", Port, Settings.Default.SockTimeOut));
@@ -93,7 +93,7 @@ namespace VeldaLix.Tests
             Assert.Equal(Settings.Default.SockTimeOut, port.NetStream.ReadTimeout);
             Assert.Equal(Settings.Default.SockTimeOut, port.NetStream.WriteTimeout);
             port.Close();
-            device.Wait();
+            await device;
         }
 
         [Fact]
@@ -111,7 +111,7 @@ namespace VeldaLix.Tests
         /// then the file in 1024-byte chunks, each answered with an ACK.
         /// </summary>
         [Fact]
-        public void FirmwareFileReachesTheDeviceAsTargetSetAndChunks()
+        public async Task FirmwareFileReachesTheDeviceAsTargetSetAndChunks()
         {
             string file = Path.Combine(Path.GetTempPath(), "LORVEVEX-R5220_MCU_001.002.003.bin");
             byte[] image = Enumerable.Range(0, 2500).Select(i => (byte)(i * 13 + 1)).ToArray();
@@ -139,10 +139,10 @@ namespace VeldaLix.Tests
             }
             port.Close();
 
-            List<byte[]> requests = device.Result;
+            List<byte[]> requests = await device;
             string targetSet = Encoding.ASCII.GetString(requests[0]);
             uint expectCrc = CRC32.GetInstance().getMemCRC32(uint.MaxValue, image, 2500) ^ uint.MaxValue;
-            Assert.StartsWith(string.Format("wlfts S 0000 00 NC mc,\"001.002.003 \",", expectCrc), targetSet);
+            Assert.StartsWith("wlfts S 0000 00 NC mc,\"001.002.003 \",", targetSet);
             Assert.Contains(string.Format(",000009C4,{0:X8},", expectCrc), targetSet);
             Assert.Equal(new[] { "CS", "CM", "CE" }, requests.Skip(1).Select(r => Encoding.ASCII.GetString(r, 16, 2)));
             Assert.Equal(image, requests.Skip(1).SelectMany(r => r.Skip(33).Take(r.Length - 35)));
