@@ -26,7 +26,7 @@ namespace VeldaLix.Tests
         }
 
         /// <summary>
-        /// One object of a container: id, payload and the CRC written in its header.
+        /// One object of a container: id, payload and, where set, a header size other than the payload's.
         /// </summary>
         private class Obj
         {
