@@ -19,6 +19,8 @@ namespace VeldaLix.Views {
 			Gloval.GetInstance().MainWindowInstance=this;
 			Gloval.VmInstance=new MainWindowViewModel(PageFrame.NavigationService);
 			DataContext=Gloval.VmInstance;
+			// ListMain.ChgList needs the device list made before the background search merges into it
+			_=Gloval.GetInstance().LocateWindowViewModel.Members;
 			StatusText.DataContext=Log.GetInstance();
 			Gloval.VmInstance.Messenger.Raised+=Messenger_Raised;
 			ContentRendered+=MainWindow_ContentRendered;
