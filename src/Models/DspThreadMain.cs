@@ -115,12 +115,18 @@ namespace VeldaLix.Models
         /// </summary>
         private bool m_IsCrcMismatch = false;
 
+        /// <summary>
+        /// Whether the package was read; Start() refuses to run when it was not.
+        /// </summary>
+        private bool m_IsReadOk = false;
+
         public byte[] readbuf = new byte[2048];
         public byte[] writebuf = new byte[DEFAULT_SEND_DATA_SIZE];
 
         FWFlData fwFlData = new FWFlData();
         System.Timers.Timer timerRcvTO = new System.Timers.Timer();
         bool blFlgRcvTO = false;
+        DateTime dtRcvTOStart;
 
         /// <summary>
         /// コンストラクタ
@@ -129,7 +135,7 @@ namespace VeldaLix.Models
         public DspThreadMain(string aZipFile, bool a_IsSkipFinishSend = false)
         {
             // Any failure while reading the package is only logged. The instance is still created,
-            // with empty command lists.
+            // with empty command lists, and Start() then ends as NG_DONE.
             try
             {
                 Stat = eStat.IDEL;
@@ -198,10 +204,11 @@ namespace VeldaLix.Models
                         }
                     }
                     FileInfo f = new FileInfo(file);
-                    // The progress denominator is the size of the package file in bytes. The
-                    // numerator grows by each sent telegram's length and is reset per device, so
-                    // the two are not on the same scale.
+                    // The progress denominator starts as the size of the package file in bytes.
+                    // Each device's transfer then sets it to the sum of that device's telegram
+                    // lengths, the scale its numerator counts in.
                     SetProgressMinMax(0, (int)f.Length);
+                    m_IsReadOk = true;
                     return;
                 }
                 else
@@ -272,6 +279,12 @@ namespace VeldaLix.Models
                     // The package failed its CRC check in the constructor, so the device is never
                     // contacted.
                     throw new Exception("Firmware CRC mismatch");
+                }
+                if (!m_IsReadOk)
+                {
+                    // The package could not be read in the constructor, so there is nothing to
+                    // write.
+                    throw new Exception("Firmware package read error");
                 }
                 // A client is reused if it is already connected. Otherwise cli_con replaces it
                 // with a new instance.
@@ -416,8 +429,9 @@ namespace VeldaLix.Models
                         continue;
                     }
 
-                    // Progress restarts at zero for each device, so the bar shows per-device
-                    // progress.
+                    // Progress restarts at zero for each device, out of that device's telegram
+                    // lengths, so the bar shows per-device progress.
+                    SetProgressMinMax(0, pair.Value.Sum(d => d.sendDataLen));
                     SetProgressVal(0);
                     Log.GetInstance().Out(string.Format("TcpCommFunc() {0}フラッシュデータ送受信開始 電文数＝{1}",
                         FWData.GetTargetName(pair.Key), pair.Value.Count), Log.Level.Debug);
@@ -562,6 +576,7 @@ namespace VeldaLix.Models
                 // cannot set blFlgRcvTO during this command.
                 this.timerRcvTO.Stop();
                 this.timerRcvTO.Interval = snd_data.resTOTime;
+                dtRcvTOStart = DateTime.Now;
 
                 // Only timeouts longer than 5000 ms are logged.
                 if (5000 < this.timerRcvTO.Interval)
@@ -677,6 +692,7 @@ namespace VeldaLix.Models
                 this.timerRcvTO.Stop();
                 // This overload always uses a fixed 1000 ms reply timeout.
                 this.timerRcvTO.Interval = 1000;
+                dtRcvTOStart = DateTime.Now;
                 this.timerRcvTO.Start();
                 Log.GetInstance().Out(string.Format("SendRcv2: Timer[{0}]", this.timerRcvTO.Interval), Log.Level.Debug);
 
@@ -789,12 +805,14 @@ namespace VeldaLix.Models
                 Log.GetInstance().Out(string.Format("ChkRcv(){0}", str.Replace("  ","")), Log.Level.Debug);
 
                 // "ACK" or "NAK" anywhere in the text decides the result before any structural
-                // check.
-                if (str.IndexOf("ACK") >= 0)
+                // check. A model or dump reply carries any bytes in its payload, so there only
+                // the reply kind at bytes 6 to 8 counts.
+                string kind = (cmd_kind == FWData.emCmdKind.GET_MODEL || cmd_kind == FWData.emCmdKind.DEBUG_DUMP_FLASH) ? str.Substring(6, 3) : str;
+                if (kind.IndexOf("ACK") >= 0)
                 {
                     return Chk_Rcv_Result.ACK;
                 }
-                else if (str.IndexOf("NAK") >= 0)
+                else if (kind.IndexOf("NAK") >= 0)
                 {
                     Log.GetInstance().Out(string.Format("ChkRcv()NAK0"), Log.Level.Debug);
                     return Chk_Rcv_Result.NAK;
@@ -971,12 +989,14 @@ namespace VeldaLix.Models
             cli_con(Gloval.GetInstance().IpAddress, Settings.Default.Port);
         }
 
-        private void timerRcvTo_Tick(object sender, EventArgs e)
+        private void timerRcvTo_Tick(object sender, System.Timers.ElapsedEventArgs e)
         {
             try
             {
                 // This handler runs on a thread-pool thread. It only raises the flag that the
-                // receive loops poll.
+                // receive loops poll. A tick signalled before the current command started its
+                // timer belongs to an earlier command and is ignored.
+                if (e.SignalTime < dtRcvTOStart) return;
                 this.timerRcvTO.Stop();
                 this.blFlgRcvTO = true;
                 Log.GetInstance().Out(string.Format("受信タイムアウト検出"), Log.Level.Debug);

@@ -102,9 +102,9 @@ namespace VeldaLix.Models
         public const int TCP_LEN_REQ_NON_PARA = TCP_LEN_CMD_HED + TCP_LEN_CMD_FOOT_NOPARA;   // 送信メッセージ長
         public const int TCP_RCV_REM_REQ_NON_PARA = TCP_LEN_CMD_FOOT_NOPARA;   // 受信メッセージ残り長さ＝フッタの長さ
         //フラッシュダンプ要求関連
-        public const int TCP_LEN_FLASH_DUMP_PRM = TCP_LEN_DEST_INFO + 1;   // 可変部の長さ
+        public const int TCP_LEN_FLASH_DUMP_PRM = TCP_LEN_DEST_INFO;   // 可変部の長さ
         /// <summary>
-        /// 19 + (8 + 1) + 2 = 30 bytes.
+        /// 19 + 8 + 2 = 29 bytes.
         /// </summary>
         public const int TCP_LEN_FLASH_DUMP = TCP_LEN_CMD_HED + TCP_LEN_FLASH_DUMP_PRM + TCP_LEN_CMD_FOOT; // 送信メッセージ長
         public const int TCP_RCV_REM_FLASH_DUMP = 11;   // 受信メッセージ残り長さ　暫定
@@ -947,7 +947,7 @@ namespace VeldaLix.Models
                 hed.Init(emCmdKind.DEBUG_DUMP_FLASH, emMsgCont.NO_CONTINUE);         // 送信コマンドヘッダ設定
             }
             /// <summary>
-            /// Returns the fixed length 30.
+            /// Returns the fixed length 29.
             /// </summary>
             public int SetData(uint addr)
             {
@@ -1064,24 +1064,37 @@ namespace VeldaLix.Models
             dstsize = (dstsize == 0) ? Marshal.SizeOf(src) : dstsize;
             dest = new byte[dstsize];
             IntPtr p = Marshal.AllocHGlobal(tsize);
-            Marshal.StructureToPtr(src, p, false);
-            Marshal.Copy(p, dest, 0, dstsize);  // 指定されたメモリのバイト配列、返却
-            Marshal.FreeHGlobal(p);
+            try
+            {
+                Marshal.StructureToPtr(src, p, false);
+                Marshal.Copy(p, dest, 0, dstsize);  // 指定されたメモリのバイト配列、返却
+            }
+            finally
+            {
+                Marshal.FreeHGlobal(p);
+            }
         }
 
         /// <summary>
         /// Reads bytes starting at srcidx into a new struct. The copy length is capped at the
-        /// struct size minus srcidx.
+        /// struct size minus srcidx; the struct bytes past the copied ones read as 0.
         /// </summary>
         public static void CopyByteToStrct<T>(byte[] src, out T dest, int srcidx = 0, int copysize = 0) where T : struct
         {
             dest = new T();
             int tsize = (copysize <= 0) ? Marshal.SizeOf(dest) : copysize;
             if (tsize > (Marshal.SizeOf(dest) - srcidx)) { tsize = Marshal.SizeOf(dest) - srcidx; }
-            IntPtr p = Marshal.AllocHGlobal(tsize);
-            Marshal.Copy(src, srcidx, p, tsize);                    // 指定されたメモリのバイト配列、返却
-            dest = (T)Marshal.PtrToStructure(p, typeof(T));
-            Marshal.FreeHGlobal(p);
+            IntPtr p = Marshal.AllocHGlobal(Marshal.SizeOf(dest));
+            try
+            {
+                Marshal.Copy(new byte[Marshal.SizeOf(dest)], 0, p, Marshal.SizeOf(dest));
+                Marshal.Copy(src, srcidx, p, tsize);                    // 指定されたメモリのバイト配列、返却
+                dest = (T)Marshal.PtrToStructure(p, typeof(T));
+            }
+            finally
+            {
+                Marshal.FreeHGlobal(p);
+            }
         }
         /// <summary>
         /// コマンド文字列に合わせて送受コマンドの情報を文字列に整形

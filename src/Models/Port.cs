@@ -162,13 +162,13 @@ namespace VeldaLix.Models
             var stw = Stopwatch.StartNew();
 
             NetStream.Write(buffer, offset, size); // 送信
-            // Only up to the first 5 bytes are shown as text; the full buffer appears in the hex
+            // Only up to the first 5 bytes are shown as text; the sent bytes appear in the hex
             // line.
             string sendStr = System.Text.Encoding.ASCII.GetString(buffer, offset, Math.Min(5, size));
             if (isEbnableSendLog)
             {
                 Log.GetInstance().Out(string.Format("Send()len[{0}] [{1}]ms [{2}]", size, stw.ElapsedMilliseconds, sendStr),Log.Level.Info);
-                Log.GetInstance().Out(string.Format("sned:{0}", Util.ToHexString(buffer,size)),Log.Level.Info);
+                Log.GetInstance().Out(string.Format("sned:{0}", Util.ToHexString(buffer.Skip(offset).ToArray(),size)),Log.Level.Info);
             }
             return true;
         }
@@ -234,9 +234,8 @@ namespace VeldaLix.Models
             Array.Copy(recvByte, RecvBuffer, len);
             RecvStr = System.Text.Encoding.ASCII.GetString(recvByte, 0, len);
             if(!isWZLFDS) Log.GetInstance().Out(string.Format("Recv() Renesas responce time [{0}]ms ---\n{1}---",recvTermMs.ElapsedMilliseconds,RecvStr),Log.Level.Info);
-            // A "NAK" at position 0 is not detected because the test is greater than zero;
-            // anything from index 1 on counts as rejected.
-            if (0 < RecvStr.IndexOf("NAK"))
+            // A "NAK" anywhere in the reply, from position 0 on, counts as rejected.
+            if (0 <= RecvStr.IndexOf("NAK"))
             {
                 Log.GetInstance().Out(string.Format("NAK recv"), Log.Level.Error);
                 return false;
@@ -291,7 +290,7 @@ namespace VeldaLix.Models
             Array.Copy(recvByte, RecvBuffer, len);
             RecvStr = System.Text.Encoding.ASCII.GetString(recvByte, 0, len);
             Log.GetInstance().Out(string.Format("Recv() Renesas responce time [{0}]ms ---\n{1}---", stw.ElapsedMilliseconds, RecvStr),Log.Level.Info);
-            if (0 < RecvStr.IndexOf("NAK"))
+            if (0 <= RecvStr.IndexOf("NAK"))
             {
                 Log.GetInstance().Out(string.Format("NAK recv"), Log.Level.Error);
                 ret = false;
@@ -327,7 +326,7 @@ namespace VeldaLix.Models
             Array.Copy(recvByte, RecvBuffer, len);
             RecvStr = System.Text.Encoding.ASCII.GetString(recvByte, 0, len);
             Log.GetInstance().Out(string.Format("Recv() Renesas Respons [{0}]ms \n---recv---\n{1}", stw.ElapsedMilliseconds, RecvStr),Log.Level.Info);
-            if (0 < RecvStr.IndexOf("NAK"))
+            if (0 <= RecvStr.IndexOf("NAK"))
             {
                 Log.GetInstance().Out(string.Format("NAK Recv!"), Log.Level.Error);
                 return false;

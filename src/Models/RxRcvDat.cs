@@ -7,10 +7,9 @@ namespace VeldaLix.Models
         public enum eRxMode
         {
             /// <summary>
-            /// None and NORMAL share 0, so a reset value cannot be told apart from a reported
-            /// NORMAL mode.
+            /// None is the reset value, apart from every mode a device reports.
             /// </summary>
-            None = 0,
+            None = -1,
             NORMAL = 0,
             MENTE = 1,
             LODER = 2,

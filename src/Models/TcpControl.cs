@@ -282,7 +282,7 @@ namespace VeldaLix.Models
                 // it again.
                 if (IsSendFactBand == true)
                 {
-                    if (this.recvMode == RxRcvDat.eRxMode.None)
+                    if (this.recvMode == RxRcvDat.eRxMode.NORMAL)
                     {
                         if ((0 <= RxRcvDat.ModelStr.IndexOf("DR3120")) || (0 <= RxRcvDat.ModelStr.IndexOf("R5220")) || (0 <= RxRcvDat.ModelStr.IndexOf("R3210N")))
                         {
@@ -845,6 +845,7 @@ namespace VeldaLix.Models
             {
                 string msg = String.Format("Error[{0}]", ex.Message);
                 Log.GetInstance().Out(msg, Log.Level.Error);
+                TranceStat = eStat.NG_DONE;
             }
         }
         /// <summary>
@@ -1106,7 +1107,7 @@ namespace VeldaLix.Models
             try
             {
                 //本体受信:Data[wlfvs S 0000 00 NC WD18,401B1246 \r ]
-                String str = String.Format("wlfvs S 0000 00 NC {0},{1} \r", kd, "12345678");
+                String str = String.Format("wlfvs S 0000 00 NC {0},{1} \r", kd, CRC);
                 byte[] aSend = Encoding.ASCII.GetBytes(str);
                 if (false == TcpPort.SyncSend(aSend))
                 {

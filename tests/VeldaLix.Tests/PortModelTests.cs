@@ -83,6 +83,20 @@ namespace VeldaLix.Tests
         }
 
         [Fact]
+        public async Task AReplyThatBeginsWithNakIsARejectionForEverySend()
+        {
+            Task<List<byte[]>> device = Device(req => "NAK 03 \r");
+            Assert.True(port.Open("127.0.0.1", Port, Settings.Default.SockTimeOut));
+
+            Assert.False(port.SyncSend(CMD.CMD_GETMODE));
+            Assert.False(port.SyncSendNoRetry(CMD.CMD_TXPERCENT, 3000));
+            Assert.False(port.SyncSend("gveri O 0000 00 NC \r"));
+
+            port.Close();
+            Assert.Equal(3, (await device).Count);
+        }
+
+        [Fact]
         public async Task SyncSendNoRetryThrowsOnATimeoutAndRestoresTheTimeouts()
         {
             Task<List<byte[]>> device = Device(req => null);
