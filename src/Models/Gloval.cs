@@ -245,7 +245,7 @@ namespace VeldaLix.Models
             // Takes the last 11 characters of the bare file name, e.g. "X_Y_012.003.004" gives
             // "012.003.004" with dots at index 3 and 7.
             string vstr = CMD.Right(System.IO.Path.GetFileNameWithoutExtension(aPath), 11);
-            if (vstr[3] != '.')
+            if (vstr.Length < 11 || vstr[3] != '.')
             {
                 Log.GetInstance().Out(String.Format("FileNameCheck [{0}]verに「.」なし", aPath), Log.Level.Debug);
                 return false;
@@ -352,7 +352,7 @@ namespace VeldaLix.Models
 
 
             // DT3102 names carry the model one position later, so the band is at index 3.
-            if (pfList[2] == "DT3102")
+            if (pfList.Length > 3 && pfList[2] == "DT3102")
             {
                 return pfList[3];
             }
@@ -382,9 +382,7 @@ namespace VeldaLix.Models
                 return true;
             }
 
-            // This equality test compares with the untrimmed zip band, while the rules below use
-            // the trimmed one.
-            if (aRxBandTrim == aZipBand) { return true; }
+            if (aRxBandTrim == aZipBandTrim) { return true; }
             // A device that reports no band is accepted for any firmware.
             if (String.IsNullOrEmpty(aRxBandTrim))
             {
@@ -441,8 +439,8 @@ namespace VeldaLix.Models
                 )
             {
                 // Substring test: a DE2E device accepts DE2 or DE2E firmware, but a DE2 device
-                // does not accept DE2E.
-                if (0 <= aRxBandTrim.IndexOf(aZipBandTrim))//[DE2][DE2E]どちらもOKだけど、[DE2]にDE2Eは含まれない。
+                // does not accept DE2E. Firmware of no band is not accepted.
+                if (aZipBandTrim.Length > 0 && 0 <= aRxBandTrim.IndexOf(aZipBandTrim))//[DE2][DE2E]どちらもOKだけど、[DE2]にDE2Eは含まれない。
                 {
                     return true;
                 }

@@ -114,6 +114,7 @@ namespace VeldaLix.Models
             form.ShowDialog();
 
             value = textBox.Text;
+            form.Dispose();
             return DialogResult.OK;
         }
     }

@@ -59,6 +59,7 @@ namespace VeldaLix.Models
                 b[i] = 0;
             }
 
+            using (_sr)
             while (_sr.Peek() >= 0)
             {
                 String readLine;
@@ -82,7 +83,7 @@ namespace VeldaLix.Models
                         // Records outside the flash window are dropped rather than treated as
                         // errors.
                         if (adr < flashOffset) { break; }
-                        if (flashEnd <= (adr + byteSize)) { break; }
+                        if (flashEnd < (adr + byteSize)) { break; }
                         if (flashEnd <= adr) { break; }
                         // maxAdr ends at one past the highest byte written and sets the output
                         // length.
@@ -101,9 +102,9 @@ namespace VeldaLix.Models
             }
 
             uint trueSize = maxAdr- flashOffset;
-            // Rounds up to whole KB. An exact multiple still gains another 1024 bytes, e.g. 0x400
-            // becomes 0x800, and the bytes never written stay 0.
-            trueSize = trueSize + (1024 - (trueSize % 1024));//1K単位に
+            // Rounds up to whole KB; an exact multiple stays as it is, e.g. 0x401 becomes 0x800,
+            // and the bytes never written stay 0.
+            trueSize = trueSize + ((1024 - (trueSize % 1024)) % 1024);//1K単位に
             byte[] result = new byte[trueSize];
             for (uint j = 0; j < trueSize; j++)
             {

@@ -255,11 +255,12 @@ namespace VeldaLix.Models
                         // its low 24 bits only, so 0xFFFFFF + 1 would format as 00-00-00.
                         Settings.Default.MAC = mac3 + 1;
                         Settings.Default.Save();
-                        Log.GetInstance().Out(string.Format("MAC Write[{0}] cr[0x{1:X6}] next[0x{2:X6}]", mac, Settings.Default.MAC, mac3 + 1), Log.Level.Debug);
+                        Log.GetInstance().Out(string.Format("MAC Write[{0}] cr[0x{1:X6}] next[0x{2:X6}]", mac, mac3, mac3 + 1), Log.Level.Debug);
                     }
                     else
                     {
                         Gloval.GetInstance().MsgModalErr(string.Format("Write Error[{0}]", mac));
+                        return false;
                     }
                 }
             }

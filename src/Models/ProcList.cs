@@ -384,7 +384,7 @@ namespace VeldaLix.Models
             foreach (ProcItem akitem in procList)
             {
                 //Finishになった処理は飛ばす
-                if (akitem.actList.GetRunKind() == enumActKind.FNISH)
+                if (akitem.actList != null && akitem.actList.GetRunKind() == enumActKind.FNISH)
                 {
                     continue;
                 }
