@@ -43,7 +43,7 @@ namespace VeldaLix.ViewModels
                 this.RaisePropertyChanged(e.PropertyName);
 
                 //IPアドレスの変化を通知
-                if (e.PropertyName == "IpAdr") { this.RaisePropertyChanged("IpAdr"); }
+                if (e.PropertyName == "IpAdrRow") { this.IpAdr = member.IpAdrRow; }
             });
             this.CompositeDisposable.Add(m_weak);
 
@@ -389,10 +389,10 @@ namespace VeldaLix.ViewModels
         {
             string ver = string.Empty;
             Log.GetInstance().Out($"GetVer [{m_member.IpAdrRow}][{m_member.ModelNameRow}]", Log.Level.Info);
+            //cmdポートにつなぐ
+            PortModel cmdport = new PortModel();
             try
             {
-                    //cmdポートにつなぐ
-                    PortModel cmdport = new PortModel();
                     bool isConnect = cmdport.Open(m_member.IpAdrRow, Settings.Default.Port, Settings.Default.SockTimeOut);
 
                     if (isConnect)
@@ -435,6 +435,7 @@ namespace VeldaLix.ViewModels
             }
             catch (Exception ex)
             {
+                cmdport.Close();
                 //メッセージ表示
                 string msg = $"[{ex.Message}]";
                 Gloval.GetInstance().MsgModalErr(msg);

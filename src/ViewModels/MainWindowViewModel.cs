@@ -212,6 +212,13 @@ namespace VeldaLix.ViewModels
                 // change raised while loading is missed.
                 procList.PropertyChanged += FinalStat_PropertyChanged;
                 Gloval.GetInstance().ZipVerion = UnfreezeZip(TargetZipFile, procList);
+                // An empty version means the archive could not be unpacked whole, so the
+                // transfer ends as failed instead of running on a partial list.
+                if (string.IsNullOrEmpty(Gloval.GetInstance().ZipVerion))
+                {
+                    TranceClose(false);
+                    return;
+                }
 
                 // Progress<int> is created on the UI thread, so ShowProgress is posted back to
                 // that thread even though DoProg runs on the pool.
@@ -638,7 +645,7 @@ namespace VeldaLix.ViewModels
                 if (Gloval.GetInstance().IsExistArgZip)
                 {
                     //.Sha256ファイルチェック
-                    string sha_path = _TargetZipFile.Replace(".zip", ".sha256"); ;
+                    string sha_path = Path.ChangeExtension(_TargetZipFile, ".sha256");
                     if (!File.Exists(sha_path))
                     {
                         Errors["TargetZipFile"] = new string[] { "sha256 file not found" };
@@ -647,8 +654,8 @@ namespace VeldaLix.ViewModels
 
                     //.zipのSHA256生成＆作成一致
                     using (FileStream fs = new FileStream(_TargetZipFile, FileMode.Open, FileAccess.Read))
+                    using (System.Security.Cryptography.SHA256 sha = System.Security.Cryptography.SHA256.Create())
                     {
-                        System.Security.Cryptography.SHA256 sha = System.Security.Cryptography.SHA256.Create();
                         byte[] sha_zip = sha.ComputeHash(fs);
                         string conv_str_zip = BitConverter.ToString(sha_zip).Replace("-", "").ToLower();
                         string conv_str_sha;
@@ -668,6 +675,7 @@ namespace VeldaLix.ViewModels
             catch (Exception ex)
             {
                 Log.GetInstance().Out(string.Format("ZipFileNameCheck() Exception[{0}]", ex.Message), Log.Level.Error);
+                Errors["TargetZipFile"] = new string[] { "zip file read error" };
                 return false;
             }
             return true;

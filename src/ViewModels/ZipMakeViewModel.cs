@@ -2998,9 +2998,9 @@ namespace VeldaLix.ViewModels
                 byte[] len;
                 using (new FileStream(dest, FileMode.Create, FileAccess.Write))
                 {
-                    using (FileStream source = File.Open(aPath, FileMode.Open))
+                    using (FileStream source = File.Open(aPath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                     {
-                        lenfiller = source.Length + (256 - (source.Length % 256));
+                        lenfiller = source.Length + ((256 - (source.Length % 256)) % 256);
                         Log.GetInstance().Out(string.Format("ZipSize[{0}]->[{1}]([{2}])",
                             source.Length, lenfiller, (source.Length % 256)),Log.Level.Debug);
                         len = new byte[lenfiller];

@@ -33,8 +33,8 @@ namespace VeldaLix.Views {
 		}
 
 		/// <summary>
-		/// A checked button writes back its number; unchecking writes 0, which clears the
-		/// selection.
+		/// A checked button writes back its number; an unchecked one writes nothing, since it is
+		/// unchecked when another button of the row is chosen.
 		/// </summary>
 		public object ConvertBack(object value, Type type, object parameter, System.Globalization.CultureInfo culture) {
 			bool intvalue = (bool)value;
@@ -52,7 +52,7 @@ namespace VeldaLix.Views {
 				if(intvalue) return 3;
 			}
 
-			return 0;
+			return Binding.DoNothing;
 		}
 	}
 }
