@@ -85,14 +85,9 @@ namespace VeldaLix.Models
         //ベリファイ関連
         public const int TCP_LEN_FLASH_VERIFY_SET_PRM = TCP_LEN_TERGET + 1 + TCP_LEN_TOTAL_SIZE;   // 可変部の長さ
         /// <summary>
-        /// This evaluates to 19 + 11 + 2 = 32, which is the ASCII space. Code below uses it as the
-        /// delimiter byte and as the lower bound of printable text, so changing the verify layout
-        /// changes those bytes too.
+        /// 19 + 11 + 2 = 32 bytes.
         /// </summary>
         public const int TCP_LEN_FLASH_VERIFY_SET = TCP_LEN_CMD_HED + TCP_LEN_FLASH_VERIFY_SET_PRM + TCP_LEN_CMD_FOOT; // 送信メッセージ長
-        /// <summary>
-        /// Evaluates to 13, the ASCII CR. Code below uses it as the terminator byte.
-        /// </summary>
         public const int TCP_RCV_REM_FLASH_VERIFY_SET = 13;   // 受信メッセージ残り長さ(UDPの場合は16byte固定)
         //フラッシュ書き換えリセット要求関連
         public const int TCP_LEN_FLASH_ENTER_RESET_PRM = TCP_LEN_MAGIC_NUMBER * 2 + 1;   // マジックナンバー+応答期待+,
@@ -208,7 +203,7 @@ namespace VeldaLix.Models
             [MarshalAs(UnmanagedType.ByValArray, SizeConst = 5)]
             public byte[] cmd;      // コマンド文字列
             public byte dlm0;       // デリミタ
-            public byte hand;       // コマンドの一定距離からフッタの先頭バイトまで(可変パラを含む)
+            public byte hand;       // ACK/NAK時は'S'、ANSWER時は'O'
             public byte dlm1;       // デリミタ
             [MarshalAs(UnmanagedType.ByValArray, SizeConst = 4)]
             public byte[] model_id; // モデルID
@@ -233,12 +228,8 @@ namespace VeldaLix.Models
                 SetMsgCont(msgKind);                                                                // 継続種別設定
                 this.model_id = Encoding.UTF8.GetBytes("0000");                                     // モデル種別設定(0固定)
                 this.unit_no = Encoding.UTF8.GetBytes("00");                                        // モデル識別設定(0固定)
-                // TCP_LEN_FLASH_VERIFY_SET is 32, so every header delimiter becomes an ASCII
-                // space.
-                this.dlm0 = this.dlm1 = this.dlm2 = this.dlm3 = this.dlm4 = TCP_LEN_FLASH_VERIFY_SET;   // デリミタ固定(スペース)
-                // Every command kind gets the target-set parameter length, 83. It fits in a single
-                // byte.
-                this.hand = TCP_LEN_TARGET_SET_PRM;                                                 // 可変部(固定セクション中の可変部)は除く (83)
+                this.dlm0 = this.dlm1 = this.dlm2 = this.dlm3 = this.dlm4 = TCP_DELIMITER;   // デリミタ固定(スペース)
+                this.hand = TCP_SEQ_ACKNAK;                                                         // 'S'固定
             }
             public void SetCmd(emCmdKind cmdKind) { this.cmd = Encoding.UTF8.GetBytes(GetCmdKind(cmdKind)); }           // コマンド種別設定
             public void SetMsgCont(emMsgCont msgKind) { this.cont = Encoding.UTF8.GetBytes(FWData.ToString(msgKind)); }        // 継続種別設定
@@ -253,10 +244,8 @@ namespace VeldaLix.Models
 
             public void Init()
             {
-                // Space (32) followed by CR (13). Both values come from the verify length
-                // constants.
-                this.deli0 = TCP_LEN_FLASH_VERIFY_SET; // デリミタ固定(スペース)
-                this.endc = TCP_RCV_REM_FLASH_VERIFY_SET;  // ターミネータ(CR)
+                this.deli0 = TCP_DELIMITER; // デリミタ固定(スペース)
+                this.endc = TCP_TERMINATOR;  // ターミネータ(CR)
             }
         };
 
@@ -417,7 +406,7 @@ namespace VeldaLix.Models
             {
                 this.hed.Init(emCmdKind.TARGET_SET, emMsgCont.NO_CONTINUE);
                 // The comma separators are set only here, so Init must come before marshaling.
-                this.prm.sep0 = this.prm.sep1 = this.prm.sep2 = this.prm.sep3 = this.prm.sep4 = (byte)',';
+                this.prm.sep0 = this.prm.sep1 = this.prm.sep2 = this.prm.sep3 = this.prm.sep4 = TCP_SEPARATOR;
                 this.foot.Init();                                                                   // 送信コマンドフッタ
             }
             /// <summary>
@@ -666,7 +655,7 @@ namespace VeldaLix.Models
             {
                 string strnum = offSet.ToString("X8");
                 offset = Encoding.UTF8.GetBytes(strnum);
-                this.sep0 = this.sep1 = (byte)',';
+                this.sep0 = this.sep1 = TCP_SEPARATOR;
             }
             public void SetSize(uint datSize)
             {
@@ -674,7 +663,7 @@ namespace VeldaLix.Models
                 // field. The largest chunk, 1024, becomes "0400".
                 string strnum = datSize.ToString("X4");
                 datsize = Encoding.UTF8.GetBytes(strnum);
-                this.sep0 = this.sep1 = (byte)',';
+                this.sep0 = this.sep1 = TCP_SEPARATOR;
             }
         } // end of PrmHed
 
@@ -722,10 +711,9 @@ namespace VeldaLix.Models
                 // alone.
                 Buffer.BlockCopy(dat, (int)offSet, data_foot, 0, (int)datSize); // データ転送(データ)設定
                 
-                // 32 is a space and 13 is a CR. Together they form the footer inside the payload
-                // array.
-                data_foot[datSize] = TCP_LEN_FLASH_VERIFY_SET;
-                data_foot[datSize+1] = TCP_RCV_REM_FLASH_VERIFY_SET;
+                // A space and a CR form the footer inside the payload array.
+                data_foot[datSize] = TCP_DELIMITER;
+                data_foot[datSize+1] = TCP_TERMINATOR;
                 
                 // The real packet length, for example 19 + 14 + 1026 = 1059 for a full 1024-byte
                 // chunk.
@@ -912,7 +900,7 @@ namespace VeldaLix.Models
             public int SetData(emCmdKind cmd_kind)
             {
                 hed.Init(cmd_kind, emMsgCont.NO_CONTINUE);         // 送信コマンドヘッダ設定
-                this.endc=TCP_RCV_REM_FLASH_VERIFY_SET;
+                this.endc=TCP_TERMINATOR;
                 return TCP_LEN_REQ_NON_PARA;                                    // バッファの大きさを返す
             }
         };
@@ -1130,7 +1118,7 @@ namespace VeldaLix.Models
             }
             for (int i = datidx; i < (datlen + datidx); i++)
             {
-                if ((dat[i] >= TCP_LEN_FLASH_VERIFY_SET) && (dat[i] <= 0x7e))
+                if ((dat[i] >= 0x20) && (dat[i] <= 0x7e))
                     rtn += ((char)dat[i]).ToString();
                 else
                     rtn += String.Format("<{0}>", dat[i].ToString("X2"));
