@@ -608,7 +608,7 @@ namespace VeldaLix.Models
                 int rbuf_siz = 1000;//受信予定バイトサイズ
                 if (snd_data.cmdKind == FWData.emCmdKind.DEBUG_DUMP_FLASH)
                 {
-                    rbuf_siz = 1052;
+                    rbuf_siz = FWData.TCP_LEN_ANS_DUMP;
                 }
                 Chk_Rcv_Result ret = Chk_Rcv_Result.UNKNOWN;
 
@@ -641,7 +641,7 @@ namespace VeldaLix.Models
                         continue;
                     }
 
-                    if (rbuf_idx >= rbuf_siz || (rbuf_idx > 0 && snd_data.cmdKind != FWData.emCmdKind.DEBUG_DUMP_FLASH && readbuf[rbuf_idx - 1] == 0x0D))
+                    if (rbuf_idx >= rbuf_siz || (rbuf_idx > 0 && snd_data.cmdKind != FWData.emCmdKind.DEBUG_DUMP_FLASH && readbuf[rbuf_idx - 1] == FWData.TCP_TERMINATOR))
                     {
                         byte nak_code;
                         //処理結果判定
@@ -740,7 +740,7 @@ namespace VeldaLix.Models
                         continue;
                     }
 
-                    if (rbuf_idx > 0 && readbuf[rbuf_idx - 1] == 0x0D)
+                    if (rbuf_idx > 0 && readbuf[rbuf_idx - 1] == FWData.TCP_TERMINATOR)
                     {
                         // A valid reply must echo the first 5 bytes of the command. Any other
                         // frame is discarded and waiting continues.
@@ -842,7 +842,7 @@ namespace VeldaLix.Models
 
                 // The NAK structure is only read once at least 14 bytes have arrived. If the error
                 // code does not parse, nak_code stays 0.
-                if (len >= 14)
+                if (len >= FWData.TCP_LEN_NAK)
                 {
                     FWData.TcpNak obj_nak;
                     FWData.CopyByteToStrct(buf, out obj_nak, 0);
@@ -856,13 +856,13 @@ namespace VeldaLix.Models
 
                 // A model reply counts only once at least 121 bytes are present. A dump reply
                 // needs the full 1052 bytes.
-                if (cmd_kind == FWData.emCmdKind.GET_MODEL && len >= 121)
+                if (cmd_kind == FWData.emCmdKind.GET_MODEL && len >= FWData.TCP_LEN_ANS_MODEL)
                 {
                     Log.GetInstance().Out(string.Format("ChkRcv()MODEL_DATA"), Log.Level.Debug);
                     return Chk_Rcv_Result.MODEL_DATA;
                 }
 
-                if (cmd_kind == FWData.emCmdKind.DEBUG_DUMP_FLASH && len >= 1052)
+                if (cmd_kind == FWData.emCmdKind.DEBUG_DUMP_FLASH && len >= FWData.TCP_LEN_ANS_DUMP)
                 {
                     Log.GetInstance().Out(string.Format("ChkRcv()DEBUG_DUMP_FLASH"), Log.Level.Debug);
                     return Chk_Rcv_Result.DUMP_DATA;

@@ -443,9 +443,9 @@ namespace VeldaLix.Models
                     // Payload goes out in 1024-byte chunks with a short last chunk. For example,
                     // 2500 bytes gives chunks at 0, 1024 and 2048 with lengths 1024, 1024 and 452.
                     // A size of 0 produces no DATA_SEND.
-                    for (int iTotal = 0; (iTotal < dat.Header.obj_size); iTotal += 1024)
+                    for (int iTotal = 0; (iTotal < dat.Header.obj_size); iTotal += FWData.TCP_LEN_DATA_MAX)
                     {
-                        int length = 1024;
+                        int length = FWData.TCP_LEN_DATA_MAX;
                         // obj_size is uint and the right side is int, so the subtraction is done
                         // as long and can go negative.
                         if ((dat.Header.obj_size - (iTotal + length)) < 0)
@@ -545,7 +545,7 @@ namespace VeldaLix.Models
             // only a fixed-length prefix is text, the rest up to the trailer is hex, and the
             // 2-byte trailer is always shown as hex.
             int waribiki = datlen - 2;
-            if ((dat[6] == (byte)0x53) || (dat[6] == (byte)0x4F))    // 受信
+            if ((dat[6] == FWData.TCP_SEQ_ACKNAK) || (dat[6] == FWData.TCP_SEQ_ANSWER))    // 受信
             {
                 if (enumCmd == FWData.emCmdKind.DATA_SEND)
                 {

@@ -954,8 +954,8 @@ namespace VeldaLix.Models
                     long sendSize;
                     // The file goes out in blocks of 1024 bytes; the last block carries the
                     // remainder, for example a 2500-byte file goes as 1024, 1024 and 452.
-                    if (leftSize >= 1024)
-                        sendSize = 1024;
+                    if (leftSize >= FWData.TCP_LEN_DATA_MAX)
+                        sendSize = FWData.TCP_LEN_DATA_MAX;
                     else
                     {
                         sendSize = leftSize;
