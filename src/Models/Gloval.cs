@@ -320,7 +320,6 @@ namespace VeldaLix.Models
         {
             UInt32 ret = 0;
             String ver = aVer.Replace(".", "");
-            String vMode = aVer.Replace("MCU", "");
             ver = ver.Trim();
             UInt32.TryParse(ver, out ret);
             Log.GetInstance().Out(String.Format("GetVerInt[{0}]→[{1}]", aVer, ret), Log.Level.Debug);

@@ -172,11 +172,9 @@ namespace VeldaLix.Models
 					    var ext = Path.GetExtension(fi.Name);
 					    if (ext == ".errlog")
 					    {
-                            string buf;
-						    buf = fi.Name;
 						    // Only errlog files whose name contains the prefix are deleted, so
 						    // other programs' errlog files in the temp folder are left alone.
-						    if (0 <= buf.IndexOf("VeldaLix"))
+						    if (0 <= fi.Name.IndexOf("VeldaLix"))
 						    {
 							    if (fi.LastWriteTime < DateTime.Today.AddDays(-KeepDays))
 							    {

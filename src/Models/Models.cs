@@ -292,7 +292,6 @@ namespace VeldaLix.Models
             err_msg = string.Empty;
             try
             {
-                string[] filename = System.IO.Path.GetFileName(filepath).Split('_');
                 String verstr = CMD.Right(System.IO.Path.GetFileNameWithoutExtension(filepath), 11);
                 verstr += " ";
                 this.ClearDataList();

@@ -242,7 +242,6 @@ namespace VeldaLix.Models
         //指定の処理をOKステートとする
         public void SetOk(eProc aItem)
         {
-            int index = 0;
             foreach (ProcItem akitem in procList)
             {
                 if (akitem.proc_kind == aItem)
@@ -250,7 +249,6 @@ namespace VeldaLix.Models
                     akitem.procitem_stat = eStat.OK_DONE;
                     Log.GetInstance().Out(string.Format("[{0}]->[OK_DONE]", akitem.proc_kind), Log.Level.Debug);
                 }
-                index++;
             }
         }
 

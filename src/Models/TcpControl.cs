@@ -387,7 +387,6 @@ namespace VeldaLix.Models
         /// <returns></returns>
         public bool GetFactoryBand()
         {
-            Stopwatch sw = Stopwatch.StartNew();
             // Cleared first so a failed or skipped read never leaves the band of a previous
             // device.
             Gloval.GetInstance().FactBandStr = String.Empty;
@@ -778,7 +777,6 @@ namespace VeldaLix.Models
         }
         public bool IsNeedWriteMac()
         {
-            Stopwatch sw = Stopwatch.StartNew();
             try
             {
                 String str = "ismac S 0000 00 NC \r";
@@ -839,7 +837,7 @@ namespace VeldaLix.Models
                 // tcpBunbo is the file size in bytes and is the denominator for every progress
                 // value reported.
                 tcpBunbo = new System.IO.FileInfo(aSendFile).Length;
-                int result = await Task.Run(() => DoWork(a_progress));
+                await Task.Run(() => DoWork(a_progress));
             }
             catch (Exception ex)
             {
@@ -943,7 +941,6 @@ namespace VeldaLix.Models
                 // 送信するファイル名 &送信されたファイルのバイナリを順に見る
                 var readFile = File.ReadAllBytes(SendFile);
 
-                byte[] recvData = new byte[10];//読み込んだファイルのバイナリ保管用
                 long filelen = readFile.Length; // テキストファイルのサイズ
                 long sendTotalLen = 0;          // 送ったファイルデータのサイズ
                 int tryCnt = 0;
@@ -1044,7 +1041,6 @@ namespace VeldaLix.Models
             }
             catch (Exception ex)
             {
-                string msg = String.Format("rx response error[{0}]", ex.Message);
                 Log.GetInstance().Out(String.Format("スレッド完了(NG_DONE)[{0}]", ex.Message), Log.Level.Debug);
                 TranceStat = eStat.NG_DONE;
             }

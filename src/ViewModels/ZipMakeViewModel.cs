@@ -2946,12 +2946,12 @@ namespace VeldaLix.ViewModels
                 }
                 using (ZipArchive archive = ZipFile.Open(zipPath, ZipArchiveMode.Create))
                 {
-                    ZipArchiveEntry readmeEntry = archive.CreateEntry("/");
+                    archive.CreateEntry("/");
                     foreach (string item in addList)
                     {
                         if (!string.IsNullOrEmpty(item))
                         {
-                            ZipArchiveEntry test = ZipFileExtensions.CreateEntryFromFile(archive, item, Path.GetFileName(item));
+                            ZipFileExtensions.CreateEntryFromFile(archive, item, Path.GetFileName(item));
                             Log.GetInstance().Out(string.Format("ZipAdd[{0}]", item), Log.Level.Debug);
                         }
                     }
@@ -2984,7 +2984,6 @@ namespace VeldaLix.ViewModels
         /// <returns></returns>
         public string FpgaFill256(string aPath)
         {
-            string conPath = string.Empty;
             try
             {
                 string name = Path.GetFileName(aPath);
