@@ -84,10 +84,10 @@ namespace VeldaLix.Models
             TextBox textBox = new TextBox();
             Button buttonOk = new Button();
 
-            var Mac = VeldaLix.Properties.Settings.Default.MacMin;
-            var Bac = VeldaLix.Properties.Settings.Default.MacMax;
+            var settingmacmin = VeldaLix.Properties.Settings.Default.MacMin;
+            var settingmacmax = VeldaLix.Properties.Settings.Default.MacMax;
             form.Text = "Write MAC Address";
-            label.Text = String.Format("Min[{0}] Max[{1}]", Mac, Bac);
+            label.Text = String.Format("Min[{0}] Max[{1}]", settingmacmin, settingmacmax);
             textBox.Text = value;
             buttonOk.Text = "OK";
             buttonOk.DialogResult = DialogResult.OK;

@@ -2994,7 +2994,7 @@ namespace VeldaLix.ViewModels
                     File.Delete(dest);
                 }
                 long lenfiller = 0;
-                byte[] len;
+                byte[] buf;
                 using (new FileStream(dest, FileMode.Create, FileAccess.Write))
                 {
                     using (FileStream source = File.Open(aPath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
@@ -3002,13 +3002,13 @@ namespace VeldaLix.ViewModels
                         lenfiller = source.Length + ((256 - (source.Length % 256)) % 256);
                         Log.GetInstance().Out(string.Format("ZipSize[{0}]->[{1}]([{2}])",
                             source.Length, lenfiller, (source.Length % 256)),Log.Level.Debug);
-                        len = new byte[lenfiller];
+                        buf = new byte[lenfiller];
                         for (int a = 0; a < lenfiller; a++)
-                            len[a] = 0xFF;
-                        source.Read(len, 0, (int)source.Length);
+                            buf[a] = 0xFF;
+                        source.Read(buf, 0, (int)source.Length);
                     }
                 }
-                File.WriteAllBytes(dest, len);
+                File.WriteAllBytes(dest, buf);
                 Log.GetInstance().Out(string.Format("len%256[{0}]", lenfiller % 256), Log.Level.Debug);
                 Log.GetInstance().Out(string.Format("Fill256[{0}][{1}]",
                     aPath, dest), Log.Level.Debug);

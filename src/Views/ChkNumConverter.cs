@@ -37,19 +37,19 @@ namespace VeldaLix.Views {
 		/// unchecked when another button of the row is chosen.
 		/// </summary>
 		public object ConvertBack(object value, Type type, object parameter, System.Globalization.CultureInfo culture) {
-			bool intvalue = (bool)value;
+			bool boolvalue = (bool)value;
 			string strparam = (string)parameter;
 
 			if ("1".Equals(strparam)) {
-				if(intvalue) return 1;
+				if(boolvalue) return 1;
 			}
 
 			if ("2".Equals(strparam)) {
-				if(intvalue) return 2;
+				if(boolvalue) return 2;
 			}
 
 			if ("3".Equals(strparam)) {
-				if(intvalue) return 3;
+				if(boolvalue) return 3;
 			}
 
 			return Binding.DoNothing;
