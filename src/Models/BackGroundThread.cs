@@ -83,27 +83,27 @@ namespace VeldaLix.Models
                 {
                     mBackGraundList.Clear();
 
-                    foreach (UPNPLib.UPnPDevice fDeivce in devs)
+                    foreach (UPNPLib.UPnPDevice fDevice in devs)
                     {
                         RowMember device = new RowMember(null); //保持される UPnPDevice
 
-                        if (0 <= fDeivce.FriendlyName.IndexOf("LORVEVEX-") || 0 <= fDeivce.FriendlyName.IndexOf("ATUC"))
+                        if (0 <= fDevice.FriendlyName.IndexOf("LORVEVEX-") || 0 <= fDevice.FriendlyName.IndexOf("ATUC"))
                         {
-							if (String.IsNullOrEmpty(fDeivce.PresentationURL)) { continue; }
+							if (String.IsNullOrEmpty(fDevice.PresentationURL)) { continue; }
 
-							string IPaddress = fDeivce.PresentationURL.Replace("http://", "");
+							string IPaddress = fDevice.PresentationURL.Replace("http://", "");
 							IPaddress = IPaddress.Replace("/", "");
 
 							string[] strs = IPaddress.Split(':');
 							IPaddress = strs[0];
 
-							device.ModelNameRow = fDeivce.FriendlyName;         //表示する 型名などをセット
+							device.ModelNameRow = fDevice.FriendlyName;         //表示する 型名などをセット
 							device.IpAdrRow = IPaddress;                        //表示する IPアドレスをセット
 							// At least two colons are needed for numstrs[2] to exist; the band
 							// code is the third field.
-							if (1 < CountChar(fDeivce.ModelNumber, ':'))
+							if (1 < CountChar(fDevice.ModelNumber, ':'))
 							{
-								string[] numstrs = fDeivce.ModelNumber.Split(':');
+								string[] numstrs = fDevice.ModelNumber.Split(':');
 								device.BandCodeRow = numstrs[2].Replace(":", "");//表示する 帯域コード をセット
 							}
 							else

@@ -46,7 +46,7 @@ namespace VeldaLix.Models
         /// <summary>
         /// 送信ログ拡張有効
         /// </summary>
-        public bool isEbnableSendLog
+        public bool isEnableSendLog
         {
             get
             {
@@ -126,7 +126,7 @@ namespace VeldaLix.Models
                 NetStream.ReadTimeout = aTimeOut;
                 NetStream.WriteTimeout = aTimeOut;
                 isCon = true;
-                isEbnableSendLog = false;
+                isEnableSendLog = false;
                 Log.GetInstance().Out(string.Format("TCP Open OK [{0}:{1}]", aIP, aPort),Log.Level.Info);
 
             }
@@ -165,7 +165,7 @@ namespace VeldaLix.Models
             // Only up to the first 5 bytes are shown as text; the sent bytes appear in the hex
             // line.
             string sendStr = System.Text.Encoding.ASCII.GetString(buffer, offset, Math.Min(5, size));
-            if (isEbnableSendLog)
+            if (isEnableSendLog)
             {
                 Log.GetInstance().Out(string.Format("Send()len[{0}] [{1}]ms [{2}]", size, stw.ElapsedMilliseconds, sendStr),Log.Level.Info);
                 Log.GetInstance().Out(string.Format("sned:{0}", Util.ToHexString(buffer.Skip(offset).ToArray(),size)),Log.Level.Info);
@@ -180,7 +180,7 @@ namespace VeldaLix.Models
         /// <returns></returns>
         public bool SyncSend(byte[] buffer)
         {
-            bool isWZLFDS = false;
+            bool isWLFDS = false;
             int size = buffer.Length;
             NetStream.Write(buffer, 0, size); // 送信
 
@@ -192,7 +192,7 @@ namespace VeldaLix.Models
                 // directions to keep the log small.
                 if (buffer[0] == 'w' && buffer[1] == 'l' && buffer[2] == 'f' && buffer[3] == 'd' && buffer[4] == 's')
                 {
-                    isWZLFDS = true;
+                    isWLFDS = true;
                 }
                 else
                 {
@@ -233,7 +233,7 @@ namespace VeldaLix.Models
             RecvBuffer = new byte[len];
             Array.Copy(recvByte, RecvBuffer, len);
             RecvStr = System.Text.Encoding.ASCII.GetString(recvByte, 0, len);
-            if(!isWZLFDS) Log.GetInstance().Out(string.Format("Recv() Renesas responce time [{0}]ms ---\n{1}---",recvTermMs.ElapsedMilliseconds,RecvStr),Log.Level.Info);
+            if(!isWLFDS) Log.GetInstance().Out(string.Format("Recv() Renesas responce time [{0}]ms ---\n{1}---",recvTermMs.ElapsedMilliseconds,RecvStr),Log.Level.Info);
             // A "NAK" anywhere in the reply, from position 0 on, counts as rejected.
             if (0 <= RecvStr.IndexOf("NAK"))
             {

@@ -1011,7 +1011,7 @@ namespace VeldaLix.Models
                         }
                     }
                 }
-                TcpPort.isEbnableSendLog = true;
+                TcpPort.isEnableSendLog = true;
                 //B1019本体がNAKを返されて強制的に再接続してGetModeが動くかどうか
                 if (0 <= TcpPort.RecvStr.IndexOf("ACK"))
                 {
